@@ -50,7 +50,7 @@ public class JobTests
         var classes = home + "/.mono/registry/CurrentUser/software/classes/";
         Directory.CreateDirectory(classes);
         var exe = Path.Combine(dir, "BeldeNor.exe");
-        var start = new ProcessStartInfo("mono", exe + " " + Serve()) { UseShellExecute = false };
+        var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + Serve()) { UseShellExecute = false };
         start.EnvironmentVariables["HOME"] = home;
         var process = Process.Start(start);
         Assert.True(process.WaitForExit(60000));
