@@ -25,9 +25,9 @@ namespace BeldeNor
                 // window.
                 if (arg0.StartsWith("gdx://"))
                 {
-                    Uri uri = new Uri(arg0);
                     try
                     {
+                        Uri uri = new Uri(arg0);
                         form0.StartVod(uri, false);
                     }
                     catch (Exception)

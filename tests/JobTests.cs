@@ -58,6 +58,9 @@ public class JobTests
         Assert.Contains("/lesson.mp4", asked);
         Assert.Contains(">" + exe + "<", File.ReadAllText(classes + "gdx/values.xml"));
         Assert.Contains("&quot;" + exe + "&quot; &quot;%1&quot;", File.ReadAllText(classes + "gdx/shell/open/command/values.xml"));
+        start.Arguments = "\"" + exe + "\" gdx://[";
+        Assert.False((process = Process.Start(start)).WaitForExit(9000));
+        process.Kill();
     }
 
     [Fact]
