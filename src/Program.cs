@@ -13,7 +13,7 @@ namespace BeldeNor
         {
             // Rewrites the protocol keys on every start, so links always launch the current
             // executable path even after the program moves.
-            UrlProcotolGdx();
+            UrlProtocolGdx();
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
@@ -42,7 +42,7 @@ namespace BeldeNor
             }
             Application.Run(form0);
         }
-        private static void UrlProcotolGdx(){
+        private static void UrlProtocolGdx(){
             // Writing under HKCU\Software\Classes registers the protocol for the current user
             // only, so no administrator rights are needed.
             var software = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Classes", true);
