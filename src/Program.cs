@@ -17,7 +17,7 @@ namespace BeldeNor
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            var form0 = new Form1();
+            var form = new Form1();
             if (args != null && args.Length > 0)
             {
                 var arg0 = args[0];
@@ -28,7 +28,7 @@ namespace BeldeNor
                     try
                     {
                         Uri uri = new Uri(arg0);
-                        form0.StartVod(uri, false);
+                        form.StartVod(uri, false);
                     }
                     catch (Exception)
                     {
@@ -40,7 +40,7 @@ namespace BeldeNor
                     return;
                 }
             }
-            Application.Run(form0);
+            Application.Run(form);
         }
         private static void UrlProtocolGdx(){
             // Writing under HKCU\Software\Classes registers the protocol for the current user
