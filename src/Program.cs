@@ -45,10 +45,10 @@ namespace BeldeNor
         private static void UrlProtocolGdx(){
             // Writing under HKCU\Software\Classes registers the protocol for the current user
             // only, so no administrator rights are needed.
-            var software = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Classes", true);
-            var regGdx = software.OpenSubKey("gdx", true);//HKEY_CLASSES_ROOT下面创建gdx
+            var classes = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Classes", true);
+            var regGdx = classes.OpenSubKey("gdx", true);//HKEY_CLASSES_ROOT下面创建gdx
             if (regGdx == null) {
-                regGdx = software.CreateSubKey("gdx");
+                regGdx = classes.CreateSubKey("gdx");
             }
             regGdx.SetValue("", "启动GYAP教学程序");//设置gdx的名称
             regGdx.SetValue("URL Protocol", Application.ExecutablePath);//设置启动的程序,格式为全路径
@@ -79,7 +79,7 @@ namespace BeldeNor
             regopen.Close();
             regshell.Close();
             regGdx.Close();
-            software.Close();
+            classes.Close();
 
 
         }
